@@ -95,7 +95,7 @@ namespace WebImageUtils
                 autenticationKey = args[4];
             }
 
-            WebRequest request = System.Net.WebRequest.Create("https://license.example/license/check.php" + "?applicationId=EvleDex&itemId=main&userId=" + Uri.EscapeDataString(userName)
+            WebRequest request = System.Net.WebRequest.Create(EvleDex.Properties.Settings.Default.LicenseCheckUrl + "?applicationId=EvleDex&itemId=main&userId=" + Uri.EscapeDataString(userName)
                 + "&uniqCd=" + Uri.EscapeDataString(uniqueCode) + "&autenticationKey=" + Uri.EscapeDataString(autenticationKey));
             request.Headers.Add("Accept-Language:ja,en-us;q=0.7,en;q=0.3");
 

@@ -12,5 +12,14 @@ namespace EvleDex.Properties {
                 return defaultInstance;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://license.example/license/check.php")]
+        public string LicenseCheckUrl {
+            get {
+                return ((string)(this["LicenseCheckUrl"]));
+            }
+        }
     }
 }
