@@ -1,0 +1,111 @@
+using Xunit;
+
+namespace EvleDex.Tests
+{
+    /// <summary>
+    /// Jobs 5, 6, 7, 9, 10, 11 and 14 on page.html under the browser engine stand-in, behind the
+    /// licence check.
+    /// </summary>
+    public class PageTests
+    {
+        private static readonly string Open = "URL表示 => " + TestHelpers.PageUrl;
+
+        [Fact]
+        public void OpensThePageAndReadsTheHeadingText()
+        {
+            string log = TestHelpers.RunScript("3", Open,
+                "値取得::#title => name=h",
+                "値判定 => name=h, operator=eq, value=Hello World, resultName=heading");
+
+            Assert.Contains("heading:一致", log);
+        }
+
+        [Fact]
+        public void SearchesByIdTagAttributeWildcardAndRange()
+        {
+            string log = TestHelpers.RunScript("3", Open,
+                "値取得::#title => name=id, targetAttribute=className",
+                "値取得::div「class=item last」 => name=exact",
+                "値取得::div「class=*first」 => name=front",
+                "値取得::div「class=item*」$2 => name=back",
+                "値取得::div「class=item*」$1-3 => name=range",
+                "値取得::div「タグの値=tw*」 => name=inner",
+                "値判定 => name=id, operator=eq, value=head, resultName=id",
+                "値判定 => name=exact, operator=eq, value=four, resultName=exact",
+                "値判定 => name=front, operator=eq, value=one, resultName=front",
+                "値判定 => name=back, operator=eq, value=three, resultName=back",
+                "値判定 => name=range, operator=eq, value=two, resultName=range",
+                "値判定 => name=inner, operator=eq, value=two, resultName=inner");
+
+            foreach (string name in new[] { "id", "exact", "front", "back", "range", "inner" })
+            {
+                Assert.Contains(name + ":一致", log);
+            }
+        }
+
+        [Fact]
+        public void InputsIntoTextFieldSelectBoxAndCheckBox()
+        {
+            string log = TestHelpers.RunScript("3", Open,
+                "入力::#name => typed",
+                "入力::#size => M",
+                "入力::#agree => true",
+                "値取得::#name => name=text, targetAttribute=value",
+                "値取得::#size => name=select, targetAttribute=value",
+                "値取得::#agree => name=check, targetAttribute=checked",
+                "値判定 => name=text, operator=eq, value=typed, resultName=text",
+                "値判定 => name=select, operator=eq, value=M, resultName=select",
+                "値判定 => name=check, operator=eq, value=true, resultName=check");
+
+            Assert.Contains("text:一致", log);
+            Assert.Contains("select:一致", log);
+            Assert.Contains("check:一致", log);
+        }
+
+        [Fact]
+        public void SetsAndAddsClassAndStyle()
+        {
+            string log = TestHelpers.RunScript("3", Open,
+                "属性設定::#title => class=big, style=color: blue",
+                "属性追加::#title => class=bold",
+                "値取得::#title => name=class, targetAttribute=className",
+                "値取得::#title => name=style, targetAttribute=style",
+                "値判定 => name=class, operator=eq, value=big bold, resultName=class",
+                "値判定 => name=style, operator=eq, value=color: blue, resultName=style");
+
+            Assert.Contains("class:一致", log);
+            Assert.Contains("style:一致", log);
+        }
+
+        [Fact]
+        public void WaitsForAnElementAndWarnsWhenItNeverComes()
+        {
+            string log = TestHelpers.RunScript("3", Open,
+                "待機::#title => min=100, max=1000",
+                "待機::#none => min=100, max=1000");
+
+            Assert.DoesNotContain("2行目\t指定された要素が見つかりませんでした。", log);
+            Assert.Contains("警告\t3行目\t指定された要素が見つかりませんでした。", log);
+        }
+
+        [Fact]
+        public void TagLoopRunsTheFunctionOncePerRow()
+        {
+            string log = TestHelpers.RunScript("3", Open,
+                "値設定 => name=count, value1=0",
+                "タグ繰り返し::#rows => loopTag=tr, functionNm=row",
+                "値判定 => name=count, operator=eq, value=3, resultName=rows",
+                "関数::開始 => row",
+                "値設定 => name=count, value1=%{count}, operator=+, value2=1",
+                "関数::終了");
+
+            Assert.Contains("rows:一致", log);
+        }
+
+        [Fact]
+        public void UrlWithoutAnAddressIsReported()
+        {
+            Assert.Contains("遷移先のURLが未指定です。", TestHelpers.RunScript("3", "URL表示"));
+        }
+    }
+}
