@@ -17,7 +17,7 @@ namespace EvleDex.Tests
                 "値取得::#title => name=h",
                 "値判定 => name=h, operator=eq, value=Hello World, resultName=heading");
 
-            Assert.Contains("heading:一致", log);
+            TestHelpers.AssertResults(log, "heading:一致");
         }
 
         [Fact]
@@ -37,10 +37,7 @@ namespace EvleDex.Tests
                 "値判定 => name=range, operator=eq, value=two, resultName=range",
                 "値判定 => name=inner, operator=eq, value=two, resultName=inner");
 
-            foreach (string name in new[] { "id", "exact", "front", "back", "range", "inner" })
-            {
-                Assert.Contains(name + ":一致", log);
-            }
+            TestHelpers.AssertResults(log, "id:一致", "exact:一致", "front:一致", "back:一致", "range:一致", "inner:一致");
         }
 
         [Fact]
@@ -57,9 +54,7 @@ namespace EvleDex.Tests
                 "値判定 => name=select, operator=eq, value=M, resultName=select",
                 "値判定 => name=check, operator=eq, value=true, resultName=check");
 
-            Assert.Contains("text:一致", log);
-            Assert.Contains("select:一致", log);
-            Assert.Contains("check:一致", log);
+            TestHelpers.AssertResults(log, "text:一致", "select:一致", "check:一致");
         }
 
         [Fact]
@@ -73,8 +68,7 @@ namespace EvleDex.Tests
                 "値判定 => name=class, operator=eq, value=big bold, resultName=class",
                 "値判定 => name=style, operator=eq, value=color: blue, resultName=style");
 
-            Assert.Contains("class:一致", log);
-            Assert.Contains("style:一致", log);
+            TestHelpers.AssertResults(log, "class:一致", "style:一致");
         }
 
         [Fact]
@@ -99,7 +93,7 @@ namespace EvleDex.Tests
                 "値設定 => name=count, value1=%{count}, operator=+, value2=1",
                 "関数::終了");
 
-            Assert.Contains("rows:一致", log);
+            TestHelpers.AssertResults(log, "rows:一致");
         }
 
         [Fact]

@@ -2,22 +2,35 @@ using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
+using System.Runtime.ExceptionServices;
 using System.Text;
 using System.Threading;
 using WebImage.src.controller;
 using WebImage.src.model.util;
+using Xunit;
 
 namespace EvleDex.Tests
 {
     /// <summary>
-    /// What the tests share: a fresh folder, EvleDex.exe run under Mono as a user runs it, and a
-    /// script run behind the licence check as Main runs it.
+    /// What the tests share: a fresh folder, EvleDex.exe run under Mono as a user runs it, a script
+    /// run behind the licence check as Main runs it, and the judgments read back from its log.
     /// </summary>
     internal static class TestHelpers
     {
         internal static readonly string Bin = Path.GetDirectoryName(typeof(TestHelpers).Assembly.Location);
 
         internal static readonly string PageUrl = new Uri(Path.Combine(Bin, "page.html")).AbsoluteUri;
+
+        /// <summary>
+        /// The judgments (値判定) that must stand in the log as "resultName:result".
+        /// </summary>
+        internal static void AssertResults(string log, params string[] results)
+        {
+            foreach (string result in results)
+            {
+                Assert.Contains("\t" + result + "\r\n", log);
+            }
+        }
 
         internal static string NewFolder()
         {
@@ -66,15 +79,15 @@ namespace EvleDex.Tests
         }
 
         /// <summary>
-        /// Runs the script lines with ScriptService, logging at the given level as Main does, and
-        /// returns what evledex.log holds.
+        /// Runs the action on the script thread with evledex.log open at the given level in a fresh
+        /// folder (handed to the action), and returns what the log holds; an assertion that fails
+        /// inside the action fails the test.
         /// </summary>
-        internal static string RunScript(string level, params string[] lines)
+        internal static string WithLog(string level, Action<string> action)
         {
             string dir = NewFolder();
-            string script = Path.Combine(dir, "script.csv");
             string log = Path.Combine(dir, "evledex.log");
-            File.WriteAllText(script, string.Join("\r\n", lines), Encoding.GetEncoding("shift_jis"));
+            ExceptionDispatchInfo failure = null;
             using (var done = new ManualResetEventSlim())
             {
                 scriptThread.Add(() =>
@@ -82,18 +95,39 @@ namespace EvleDex.Tests
                     LogWriter.GetInstance().Open(log, level);
                     try
                     {
-                        new ScriptService().ExecScript(script, dir);
+                        action(dir);
                     }
                     catch (Exception ex)
                     {
-                        LogWriter.GetInstance().Write(1, 0, "スクリプト実行中に例外が発生しました。", ex);
+                        failure = ExceptionDispatchInfo.Capture(ex);
                     }
                     LogWriter.GetInstance().Close();
                     done.Set();
                 });
                 done.Wait();
             }
+            failure?.Throw();
             return File.ReadAllText(log, Encoding.GetEncoding("shift_jis"));
+        }
+
+        /// <summary>
+        /// Runs the script lines with ScriptService as Main does, and returns what evledex.log holds.
+        /// </summary>
+        internal static string RunScript(string level, params string[] lines)
+        {
+            return WithLog(level, dir =>
+            {
+                string script = Path.Combine(dir, "script.csv");
+                File.WriteAllText(script, string.Join("\r\n", lines), Encoding.GetEncoding("shift_jis"));
+                try
+                {
+                    new ScriptService().ExecScript(script, dir);
+                }
+                catch (Exception ex)
+                {
+                    LogWriter.GetInstance().Write(1, 0, "スクリプト実行中に例外が発生しました。", ex);
+                }
+            });
         }
     }
 }
