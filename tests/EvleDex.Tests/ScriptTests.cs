@@ -26,6 +26,8 @@ namespace EvleDex.Tests
         {
             string log = TestHelpers.RunScript("3",
                 "#値設定 => name=comment, value1=set",
+                " => ",
+                " :: ",
                 "値設定 => name=order, value1=a",
                 "関数::実行 => f",
                 "値設定 => name=order, value1=%{order}c",
@@ -77,6 +79,15 @@ namespace EvleDex.Tests
                 "関数::終了");
             Assert.Contains("関数ネストが規定値を超えたため処理を中断します。", nested);
             Assert.DoesNotContain("after:", nested);
+
+            string judged = TestHelpers.RunScript("3",
+                "値判定 => name=x, operator=eq, value=, resultName=r, afterFunction=f",
+                "値判定 => name=x, operator=eq, value=, resultName=after",
+                "関数::開始 => f",
+                "値判定 => name=x, operator=eq, value=, resultName=r, afterFunction=f",
+                "関数::終了");
+            Assert.Contains("関数ネストが規定値を超えたため処理を中断します。", judged);
+            Assert.DoesNotContain("after:", judged);
         }
     }
 }

@@ -128,6 +128,7 @@ namespace EvleDex.Tests
                 "リスト値::追加 => listName=L, keys=k, values=a",
                 "リスト値::削除 => listName=L",
                 "リスト値::追加 => listName=L, keys=k|u, values=a, pause=|",
+                "リスト値::追加 => listName=L, values=a, pause=|",
                 "値設定 => name=n, value1=0",
                 "リスト繰り返し => listName=L, functionNm=count",
                 "値判定 => name=n, operator=eq, value=0, resultName=n",
@@ -136,6 +137,7 @@ namespace EvleDex.Tests
                 "関数::終了");
 
             Assert.Contains("警告\t3行目\tキーと値の数が一致しません。", log);
+            Assert.Contains("警告\t4行目\tキーと値の数が一致しません。", log);
             TestHelpers.AssertResults(log, "n:一致");
         }
     }

@@ -200,9 +200,7 @@ namespace WebImage.src.controller
                         bool end = false;
                         if (functionNext != null && functionNext.Length > 0)
                         {
-                            // This call skips ExecFunction, so it neither raises the depth nor is
-                            // checked against the nesting limit.
-                            end = this.ExecScriptList(functionNext, scriptMngVO, root);
+                            end = ExecFunction(nestNum, functionNext, scriptMngVO, root);
                         }
 
                         // A stop from the called function wins over the return flag and ends this

@@ -112,7 +112,13 @@ namespace WebImage.src.model.util {
             // Only the first "=>" separates; text after a second "=>" is lost. Because empty parts
             // are removed, a line that starts with "=>" takes its parameter as the action.
             string[] actionAfterSplit = line.Split(new[] { "=>" }, StringSplitOptions.RemoveEmptyEntries);
+            if (actionAfterSplit.Length == 0) {
+                return null;
+            }
             string[] actionNameAfterSplit = actionAfterSplit[0].Trim().Split(new[] { "::" }, StringSplitOptions.RemoveEmptyEntries);
+            if (actionNameAfterSplit.Length == 0) {
+                return null;
+            }
             string actionNm = actionNameAfterSplit[0].Trim();
             string subActionNm = null;
             if (actionNameAfterSplit.Length > 1) {

@@ -24,10 +24,13 @@ namespace WebImage.src.model.vo.script {
 
         /// <summary>
         /// With "pause=|" and "values=a|b" this yields ["a","b"]; with no pause the whole value is
-        /// one element. A missing value key gives null before the split.
+        /// one element. A missing value key gives no elements.
         /// </summary>
         private string[] GetArray(string parameter) {
             string parameterValue = GetParameterValue(parameter);
+            if (parameterValue == null) {
+                return new string[0];
+            }
             // The delimiter is a whole string, so multi-character separators work.
             string[] splitChar = { GetParameterValue(PARAMETER_PAUSE) };
             if (splitChar[0] != null && splitChar[0].Length > 0) {

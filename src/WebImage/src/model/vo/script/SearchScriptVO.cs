@@ -54,15 +54,15 @@ namespace WebImage.src.model.vo.script {
                 if (subActionNmArray.Length > 1) {
                     var positionArray = subActionNmArray[1].Split('-');
                     try {
-                        this.startPosition = int.Parse(positionArray[0]);
+                        int start = int.Parse(positionArray[0]);
                         if (positionArray.Length == 2) {
                             this.endPosition = int.Parse(positionArray[1]);
                         } else {
-                            this.endPosition = this.startPosition;
+                            this.endPosition = start;
                         }
+                        this.startPosition = start;
                     } catch (Exception exception) {
-                        // On a bad number the start may already be set while the end keeps its
-                        // previous value.
+                        // On a bad number neither start nor end is set, so the range is ignored.
                         LogWriter.GetInstance().Write(LogWriter.OUT_LEVEL_ERROR, line, "配列の位置情報を数値にできませんでした。", exception);
                     }
                 }
