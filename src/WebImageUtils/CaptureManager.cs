@@ -536,9 +536,10 @@ namespace WebImageUtils
                         {
                             if (key.ToUpper().Equals("STYLE"))
                             {
-                                // Adding appends the new value after a space to the existing one.
-                                // For example, class "a" with "b" added becomes "a b".
-                                element.Style = element.Style + " " + valueMap[key];
+                                // A style declaration is appended after a semicolon; other attributes
+                                // take the new value after a space, so class "a" with "b" added
+                                // becomes "a b".
+                                element.Style = element.Style + "; " + valueMap[key];
                             }
                             else
                             {
@@ -573,9 +574,9 @@ namespace WebImageUtils
             {
                 return;
             }
-            // By default the value is the first element's inner HTML with tags stripped. A target
-            // attribute, or STYLE for the style, replaces this.
-            string originalValue = System.Text.RegularExpressions.Regex.Replace(elementList[0].InnerHtml, @"<[^>]*?>", "");
+            // By default the value is the first element's inner HTML with tags stripped (none reads as
+            // empty). A target attribute, or STYLE for the style, replaces this.
+            string originalValue = System.Text.RegularExpressions.Regex.Replace(elementList[0].InnerHtml ?? "", @"<[^>]*?>", "");
             if (scriptVO.GetTargetAttribute() != null)
             {
                 if (scriptVO.GetTargetAttribute().ToUpper().Equals("STYLE"))
@@ -734,7 +735,7 @@ namespace WebImageUtils
             else if(scriptVO.IsRegex() || scriptVO.IsNotRegex())
             {
                 //変数名の文字列に対する指定された正規表現の一致を判定する
-                bool resultVal = System.Text.RegularExpressions.Regex.IsMatch(nameValue, scriptVO.GetValue());
+                bool resultVal = System.Text.RegularExpressions.Regex.IsMatch(nameValue, value);
 
                 if (resultVal && scriptVO.IsRegex())
                 {

@@ -133,7 +133,10 @@ namespace Mono.WebKit
 
         public string TagName => node.Name.ToUpperInvariant();
 
-        public string InnerHTML { get => node.InnerHtml; set => node.InnerHtml = value; }
+        /// <summary>
+        /// An element that can hold no content (INPUT, IMG, ...) reads as null, as IE's empty string does through WinForms.
+        /// </summary>
+        public string InnerHTML { get => HtmlNode.IsEmptyElement(node.Name) ? null : node.InnerHtml; set => node.InnerHtml = value; }
 
         /// <summary>
         /// Setting the text replaces the content with it; on an INPUT element it sets the value, as IE does.

@@ -62,11 +62,11 @@ namespace EvleDex.Tests
         {
             string log = TestHelpers.RunScript("3", Open,
                 "属性設定::#title => class=big, style=color: blue",
-                "属性追加::#title => class=bold",
+                "属性追加::#title => class=bold, style=font-weight: bold",
                 "値取得::#title => name=class, targetAttribute=className",
                 "値取得::#title => name=style, targetAttribute=style",
                 "値判定 => name=class, operator=eq, value=big bold, resultName=class",
-                "値判定 => name=style, operator=eq, value=color: blue, resultName=style");
+                "値判定 => name=style, operator=eq, value=color: blue; font-weight: bold, resultName=style");
 
             TestHelpers.AssertResults(log, "class:一致", "style:一致");
         }
