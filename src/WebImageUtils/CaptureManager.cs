@@ -44,15 +44,15 @@ namespace WebImageUtils
         }
 
         /// <summary>
-        /// Returns the nesting count of captures started from a script; the value is only stored
-        /// here and is managed by the caller.
+        /// Returns the function nesting depth of the running script; the value is only stored here
+        /// and is managed by the caller.
         /// </summary>
-        public int GetFunctionNextNum()
+        public int GetFunctionNestNum()
         {
             return this.functionNestNum;
         }
 
-        public void SetFunctionNextNum(int num)
+        public void SetFunctionNestNum(int num)
         {
             this.functionNestNum = num;
         }

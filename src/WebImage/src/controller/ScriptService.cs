@@ -56,7 +56,7 @@ namespace WebImage.src.controller
             LogWriter.GetInstance().Write(3, 0, "関数「" + functionNm + "」が開始しました。", null);
 
             // 進行している関数が何回目のネスト処理か判定
-            int nestNum = captureManager.GetFunctionNextNum();
+            int nestNum = captureManager.GetFunctionNestNum();
 
             // 関数リストをループし、入ってきた型ごとに処理を行う
             foreach (BaseScriptVO scriptVO in scriptList)
@@ -258,7 +258,7 @@ namespace WebImage.src.controller
             LogWriter.GetInstance().Write(3, 0, "関数「" + functionNm + "」が終了しました。", null);
 
             // 規定回数終わったら元のネスト数に戻して終了する
-            captureManager.SetFunctionNextNum(nestNum - 1);
+            captureManager.SetFunctionNestNum(nestNum - 1);
             return false;
         }
 
@@ -278,7 +278,7 @@ namespace WebImage.src.controller
             }
             // Must be set before the nested list runs, because that list reads the depth as its
             // own starting value.
-            captureManager.SetFunctionNextNum(nestNum + 1);
+            captureManager.SetFunctionNestNum(nestNum + 1);
 
             if (ExecScriptList(functionNm, scriptMngVO, root))
             {
