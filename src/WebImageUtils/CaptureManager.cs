@@ -33,7 +33,7 @@ namespace WebImageUtils
         private const string VARIABLE_LIST = "@リスト値.";
 
         //判定結果文字列
-        private const string VALIABLE_JUDGE = "@値判定.";
+        private const string VARIABLE_JUDGE = "@値判定.";
 
         public CaptureManager()
         {
@@ -375,16 +375,16 @@ namespace WebImageUtils
                 return true;
             }
 
-            string htmlElmentAttribute = null;
+            string htmlElementAttribute = null;
             if ("タグの値".Equals(attribute))
             {
-                htmlElmentAttribute = htmlElement.InnerHtml;
+                htmlElementAttribute = htmlElement.InnerHtml;
             }
             else
             {
-                htmlElmentAttribute = htmlElement.GetAttribute(attribute);
+                htmlElementAttribute = htmlElement.GetAttribute(attribute);
             }
-            if (htmlElmentAttribute != null)
+            if (htmlElementAttribute != null)
             {
                 // A leading or trailing * in the value makes the match loose at that end. For
                 // example, "*abc" matches values ending in abc, "abc*" matches values starting
@@ -406,22 +406,22 @@ namespace WebImageUtils
                 if (checkFront && checkBack)
                 {
                     //前後、両方あいまい検索
-                    return htmlElmentAttribute.ToUpper().Contains(attributeValue.ToUpper());
+                    return htmlElementAttribute.ToUpper().Contains(attributeValue.ToUpper());
                 }
                 else if (checkFront && !checkBack)
                 {
                     //前部分あいまい検索
-                    return htmlElmentAttribute.ToUpper().EndsWith(attributeValue.ToUpper());
+                    return htmlElementAttribute.ToUpper().EndsWith(attributeValue.ToUpper());
                 }
                 else if (!checkFront & checkBack)
                 {
                     //後部分あいまい検索
-                    return htmlElmentAttribute.ToUpper().StartsWith(attributeValue.ToUpper());
+                    return htmlElementAttribute.ToUpper().StartsWith(attributeValue.ToUpper());
                 }
                 else
                 {
                     //通常検索
-                    return htmlElmentAttribute.Trim().ToUpper().Equals(attributeValue.ToUpper());
+                    return htmlElementAttribute.Trim().ToUpper().Equals(attributeValue.ToUpper());
                 }
             }
             return false;
@@ -683,8 +683,8 @@ namespace WebImageUtils
                 result = IsMatch(scriptVO);
                 // The result is stored under "@値判定." plus the result name, replacing any earlier
                 // result with that name.
-                variableMap.Remove(VALIABLE_JUDGE + scriptVO.GetResultName());
-                variableMap.Add(VALIABLE_JUDGE + scriptVO.GetResultName(), scriptVO.GetResultStr(result));
+                variableMap.Remove(VARIABLE_JUDGE + scriptVO.GetResultName());
+                variableMap.Add(VARIABLE_JUDGE + scriptVO.GetResultName(), scriptVO.GetResultStr(result));
                 LogWriter.GetInstance().Write(3, scriptVO.GetLine(), scriptVO.GetResultName() + ":" + scriptVO.GetResultStr(result), null);
             }
             catch (Exception ex)
@@ -794,7 +794,7 @@ namespace WebImageUtils
             }
 
             List<IDictionary<string, string>> listValueMap = null;
-            IDictionary<string, string> recodeValueMap = new Dictionary<string, String>();
+            IDictionary<string, string> recordValueMap = new Dictionary<string, String>();
             bool varListMapFlag = false;
             if (variableListMap.ContainsKey(scriptVO.GetListName()))
             {
@@ -837,11 +837,11 @@ namespace WebImageUtils
                     value = variableMap[splitVal[i]];
                 }
                 // A duplicate key among the record's keys throws at this Add.
-                recodeValueMap.Add(splitKey[i], value);
+                recordValueMap.Add(splitKey[i], value);
             }
             // A new list is registered only after its first record was built successfully, so a
             // key/value count mismatch never leaves an empty list behind.
-            listValueMap.Add(recodeValueMap);
+            listValueMap.Add(recordValueMap);
 
             if(varListMapFlag)
             {
@@ -892,7 +892,7 @@ namespace WebImageUtils
         /// パラメータ文字列を置換する
         /// </summary>
         /// <param name="scriptVO"></param>
-        public void SubsitutionParameter(WebImage.src.model.vo.BaseScriptVO scriptVO)
+        public void SubstitutionParameter(WebImage.src.model.vo.BaseScriptVO scriptVO)
         {
             IDictionary<string, string> parameterMap = scriptVO.GetParameterMap();
 

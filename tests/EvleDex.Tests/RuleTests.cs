@@ -18,18 +18,18 @@ namespace EvleDex.Tests
             {
                 var manager = new CaptureManager();
                 var named = new CaptureScriptVO("キャプチャ", "PNG", "name=a\\b/c:d*e?f\"g<h>i|j, fixed_width=800, adjust_height=x", 1);
-                manager.SubsitutionParameter(named);
+                manager.SubstitutionParameter(named);
                 Assert.Equal("abcdefghij.png", named.GetCaptureFileNm());
                 Assert.Equal(ImageFormat.Png, named.GetImageFormat());
                 Assert.Equal(800, named.GetFixedWidth());
                 Assert.Equal(0, named.GetAdjustHeight());
 
                 var unnamed = new CaptureScriptVO("キャプチャ", "jpeg", null, 2);
-                manager.SubsitutionParameter(unnamed);
+                manager.SubstitutionParameter(unnamed);
                 Assert.Matches(@"^capture_\d{17}\.jpeg$", unnamed.GetCaptureFileNm());
 
                 var unknown = new CaptureScriptVO("キャプチャ", "jpg", "name=page", 3);
-                manager.SubsitutionParameter(unknown);
+                manager.SubstitutionParameter(unknown);
                 Assert.Equal("page.bmp", unknown.GetCaptureFileNm());
             });
 
@@ -45,7 +45,7 @@ namespace EvleDex.Tests
                 foreach (var waitTime in new[] { new { Parameter = (string)null, Expected = 1000 }, new { Parameter = "70000", Expected = 60000 }, new { Parameter = "x", Expected = 1000 } })
                 {
                     var click = new ClickScriptVO("クリック", "#button", waitTime.Parameter, 1);
-                    manager.SubsitutionParameter(click);
+                    manager.SubstitutionParameter(click);
                     Assert.Equal(waitTime.Expected, click.GetWaitTime());
                 }
             });

@@ -63,7 +63,7 @@ namespace WebImage.src.controller
             {
 
                 // 引数を置換
-                captureManager.SubsitutionParameter(scriptVO);
+                captureManager.SubstitutionParameter(scriptVO);
 
                 // DEBUG ログ出力
                 scriptVO.StartLog();
@@ -133,9 +133,9 @@ namespace WebImage.src.controller
                 {
 
                     /* 他の関数を実行 */
-                    FunctionScriptVO itemScriptVO = (FunctionScriptVO)scriptVO;
+                    FunctionScriptVO functionScriptVO = (FunctionScriptVO)scriptVO;
 
-                    if (itemScriptVO.GetFunctionNm() == null)
+                    if (functionScriptVO.GetFunctionNm() == null)
                     {
                         LogWriter.GetInstance().Write(1, 0, "関数名が未指定です。", null);
                         return true;
@@ -144,7 +144,7 @@ namespace WebImage.src.controller
                     {
                         // A true result from the called function stops this list as well, so the
                         // stop spreads to main.
-                        if (ExecFunction(nestNum, itemScriptVO.GetFunctionNm(), scriptMngVO, root))
+                        if (ExecFunction(nestNum, functionScriptVO.GetFunctionNm(), scriptMngVO, root))
                         {
                             return true;
                         }

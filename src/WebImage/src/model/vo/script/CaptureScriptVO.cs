@@ -51,8 +51,8 @@ namespace WebImage.src.model.vo.script {
             string captureFileNm = null;
             if (GetRealParameterMap().ContainsKey(PARAMETER_NAME)) {
                 captureFileNm = GetRealParameterMap()[PARAMETER_NAME];
-                var delimitter = new[] { '\\', '/', ':', '*', '?', '"', '<', '>', '|' };
-                captureFileNm = delimitter.Aggregate(captureFileNm, (s, c) => s.Replace(c.ToString(), ""));
+                var invalidChars = new[] { '\\', '/', ':', '*', '?', '"', '<', '>', '|' };
+                captureFileNm = invalidChars.Aggregate(captureFileNm, (s, c) => s.Replace(c.ToString(), ""));
             } else {
                 DateTime now = DateTime.Now;
                 captureFileNm = "capture_" + now.ToString("yyyyMMddHHmmssfff");

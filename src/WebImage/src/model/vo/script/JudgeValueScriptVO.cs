@@ -23,9 +23,9 @@ namespace WebImage.src.model.vo.script {
 
         private const string OPERATOR_NOT_EQUAL = "ne";
 
-        private const string OPEATOR_GTHAN = "gt";
+        private const string OPERATOR_GTHAN = "gt";
 
-        private const string OPEATOR_LTHAN = "lt";
+        private const string OPERATOR_LTHAN = "lt";
 
         private const string OPERATOR_EGTHAN = "ge";
 
@@ -102,7 +102,7 @@ namespace WebImage.src.model.vo.script {
         }
 
         public bool IsGThan() {
-            return OPEATOR_GTHAN.Equals(GetOperator());
+            return OPERATOR_GTHAN.Equals(GetOperator());
         }
 
         public bool IsEGThan() {
@@ -110,7 +110,7 @@ namespace WebImage.src.model.vo.script {
         }
 
         public bool IsLThan() {
-            return OPEATOR_LTHAN.Equals(GetOperator());
+            return OPERATOR_LTHAN.Equals(GetOperator());
         }
 
         public bool IsELThan() {
