@@ -65,7 +65,7 @@ namespace WebImageUtils
             string url = scriptVO.GetUrl();
             if(url == null || url.Length == 0)
             {
-                LogWriter.GetInstance().Write(1, scriptVO.GetLine(), "遷移先のURLが未指定です。", null);
+                LogWriter.GetInstance().Write(LogWriter.OUT_LEVEL_ERROR, scriptVO.GetLine(), "遷移先のURLが未指定です。", null);
                 return;
             }
 
@@ -111,7 +111,7 @@ namespace WebImageUtils
             }
             catch(Exception ex)
             {
-                LogWriter.GetInstance().Write(1, 0, "読み込み処理の待機中にエラーが発生しました。", ex);
+                LogWriter.GetInstance().Write(LogWriter.OUT_LEVEL_ERROR, 0, "読み込み処理の待機中にエラーが発生しました。", ex);
             }
             // One more pump after the wait lets pending events from the finished load run before
             // the next script step.
@@ -226,7 +226,7 @@ namespace WebImageUtils
             List<HtmlElement> resultList = new List<HtmlElement>();
 
             string key = searchScriptVO.GetKey();
-            if (searchScriptVO.GetSearchType() == 0 && key != null)
+            if (searchScriptVO.GetSearchType() == SearchScriptVO.SEARCH_TYPE_ID && key != null)
             {
                 //IDの場合
                 HtmlElement element = browser.Document.GetElementById(key);
@@ -235,7 +235,7 @@ namespace WebImageUtils
                     resultList.Add(element);
                 }
             }
-            else if (searchScriptVO.GetSearchType() == 1 && key != null)
+            else if (searchScriptVO.GetSearchType() == SearchScriptVO.SEARCH_TYPE_TAG && key != null)
             {
                 //タグの場合
                 HtmlElementCollection collection = null;
@@ -278,7 +278,7 @@ namespace WebImageUtils
             //検索結果なし
             if (resultList.Count == 0 && logFlag)
             {
-                LogWriter.GetInstance().Write(2, searchScriptVO.GetLine(), "指定された要素が見つかりませんでした。", null);
+                LogWriter.GetInstance().Write(LogWriter.OUT_LEVEL_WARN, searchScriptVO.GetLine(), "指定された要素が見つかりませんでした。", null);
             }
 
             return resultList;
@@ -318,7 +318,7 @@ namespace WebImageUtils
             }
 
             //タイムオーバー
-            LogWriter.GetInstance().Write(2, waitScriptVO.GetLine(), "指定された要素が見つかりませんでした。", null);
+            LogWriter.GetInstance().Write(LogWriter.OUT_LEVEL_WARN, waitScriptVO.GetLine(), "指定された要素が見つかりませんでした。", null);
 
             return false;
         }
@@ -468,7 +468,7 @@ namespace WebImageUtils
 
             if (valueMap.Count == 0)
             {
-                LogWriter.GetInstance().Write(1, scriptVO.GetLine(), "設定する属性が未指定です。", null);
+                LogWriter.GetInstance().Write(LogWriter.OUT_LEVEL_ERROR, scriptVO.GetLine(), "設定する属性が未指定です。", null);
             }
             else
             {
@@ -478,7 +478,7 @@ namespace WebImageUtils
                     {
                         if(key.Length == 0)
                         {
-                            LogWriter.GetInstance().Write(1, scriptVO.GetLine(), "属性名が未指定です。", null);
+                            LogWriter.GetInstance().Write(LogWriter.OUT_LEVEL_ERROR, scriptVO.GetLine(), "属性名が未指定です。", null);
                             // An empty attribute name stops the whole step, so elements still to
                             // come in the list are left unchanged.
                             return;
@@ -519,7 +519,7 @@ namespace WebImageUtils
 
             if(valueMap.Count == 0)
             {
-                LogWriter.GetInstance().Write(1, scriptVO.GetLine(), "設定する属性が未指定です。", null);
+                LogWriter.GetInstance().Write(LogWriter.OUT_LEVEL_ERROR, scriptVO.GetLine(), "設定する属性が未指定です。", null);
             }
             else
             {
@@ -529,7 +529,7 @@ namespace WebImageUtils
                     {
                         if(key.Length == 0)
                         {
-                            LogWriter.GetInstance().Write(1, scriptVO.GetLine(), "属性名が未指定です。", null);
+                            LogWriter.GetInstance().Write(LogWriter.OUT_LEVEL_ERROR, scriptVO.GetLine(), "属性名が未指定です。", null);
                             return;
                         }
                         else
@@ -632,13 +632,13 @@ namespace WebImageUtils
                 // gives "1.3".
                 if (!double.TryParse(scriptVO.GetValue1(), out value1))
                 {
-                    LogWriter.GetInstance().Write(1, scriptVO.GetLine(), "値1が数値ではありません。", null);
+                    LogWriter.GetInstance().Write(LogWriter.OUT_LEVEL_ERROR, scriptVO.GetLine(), "値1が数値ではありません。", null);
                     return;
                 }
                 double value2;
                 if (!double.TryParse(scriptVO.GetValue2(), out value2))
                 {
-                    LogWriter.GetInstance().Write(1, scriptVO.GetLine(), "値2が数値ではありません。", null);
+                    LogWriter.GetInstance().Write(LogWriter.OUT_LEVEL_ERROR, scriptVO.GetLine(), "値2が数値ではありません。", null);
                     return;
                 }
 
@@ -664,7 +664,7 @@ namespace WebImageUtils
                 }
                 else
                 {
-                    LogWriter.GetInstance().Write(1, scriptVO.GetLine(), "演算子が不適切です。", null);
+                    LogWriter.GetInstance().Write(LogWriter.OUT_LEVEL_ERROR, scriptVO.GetLine(), "演算子が不適切です。", null);
                     return;
                 }
             }
@@ -685,13 +685,13 @@ namespace WebImageUtils
                 // result with that name.
                 variableMap.Remove(VARIABLE_JUDGE + scriptVO.GetResultName());
                 variableMap.Add(VARIABLE_JUDGE + scriptVO.GetResultName(), scriptVO.GetResultStr(result));
-                LogWriter.GetInstance().Write(3, scriptVO.GetLine(), scriptVO.GetResultName() + ":" + scriptVO.GetResultStr(result), null);
+                LogWriter.GetInstance().Write(LogWriter.OUT_LEVEL_INFO, scriptVO.GetLine(), scriptVO.GetResultName() + ":" + scriptVO.GetResultStr(result), null);
             }
             catch (Exception ex)
             {
                 // An error in the check, such as a bad number or bad pattern, leaves the result
                 // false and the stored result unchanged.
-                LogWriter.GetInstance().Write(2, scriptVO.GetLine(), scriptVO.GetResultName() + ":値判定に失敗しました。", ex);
+                LogWriter.GetInstance().Write(LogWriter.OUT_LEVEL_WARN, scriptVO.GetLine(), scriptVO.GetResultName() + ":値判定に失敗しました。", ex);
             }
             return result;
         }
@@ -789,7 +789,7 @@ namespace WebImageUtils
             // variables, or clear the list.
             if(!scriptVO.IsAdd() && !scriptVO.IsRemove() && !scriptVO.IsValAdd())
             {
-                LogWriter.GetInstance().Write(1, scriptVO.GetLine(), "操作の指定が不正です。", null);
+                LogWriter.GetInstance().Write(LogWriter.OUT_LEVEL_ERROR, scriptVO.GetLine(), "操作の指定が不正です。", null);
                 return;
             }
 
@@ -821,7 +821,7 @@ namespace WebImageUtils
 
             if(splitKey.Length != splitVal.Length)
             {
-                LogWriter.GetInstance().Write(2, scriptVO.GetLine(), "キーと値の数が一致しません。", null);
+                LogWriter.GetInstance().Write(LogWriter.OUT_LEVEL_WARN, scriptVO.GetLine(), "キーと値の数が一致しません。", null);
                 return;
             }
 

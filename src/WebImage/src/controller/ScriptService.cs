@@ -30,7 +30,7 @@ namespace WebImage.src.controller
             ScriptManagerVO scriptMngVO = ScriptParser.Parse(scriptPath);
 
             // スクリプト管理内をループし、入ってきた型ごとに処理を行う
-            ExecScriptList("main", scriptMngVO, null);
+            ExecScriptList(ScriptManagerVO.FUNCTION_MAIN, scriptMngVO, null);
         }
 
         /// <summary>
@@ -46,14 +46,14 @@ namespace WebImage.src.controller
             if (scriptList == null)
             {
                 // 指定した関数名の関数が未定義の場合は、処理中止
-                LogWriter.GetInstance().Write(1, 0, "関数「" + functionNm + "」が見つかりません。", null);
+                LogWriter.GetInstance().Write(LogWriter.OUT_LEVEL_ERROR, 0, "関数「" + functionNm + "」が見つかりません。", null);
                 // True means stop; every caller returns at once when it sees true.
                 return true;
             }
 
             // 検索した要素を保持するリスト
             List<HtmlElement> htmlElementList = new List<HtmlElement>();
-            LogWriter.GetInstance().Write(3, 0, "関数「" + functionNm + "」が開始しました。", null);
+            LogWriter.GetInstance().Write(LogWriter.OUT_LEVEL_INFO, 0, "関数「" + functionNm + "」が開始しました。", null);
 
             // 進行している関数が何回目のネスト処理か判定
             int nestNum = captureManager.GetFunctionNestNum();
@@ -137,7 +137,7 @@ namespace WebImage.src.controller
 
                     if (functionScriptVO.GetFunctionNm() == null)
                     {
-                        LogWriter.GetInstance().Write(1, 0, "関数名が未指定です。", null);
+                        LogWriter.GetInstance().Write(LogWriter.OUT_LEVEL_ERROR, 0, "関数名が未指定です。", null);
                         return true;
                     }
                     else
@@ -155,7 +155,7 @@ namespace WebImage.src.controller
                 {
 
                     /* 強制的に処理を終了 */
-                    LogWriter.GetInstance().Write(3, 0, "関数「" + functionNm + "」が終了しました。", null);
+                    LogWriter.GetInstance().Write(LogWriter.OUT_LEVEL_INFO, 0, "関数「" + functionNm + "」が終了しました。", null);
                     return true;
                 }
                 else if (scriptVO.GetType() == typeof(ReturnScriptVO))
@@ -208,7 +208,7 @@ namespace WebImage.src.controller
                         if (((JudgeValueScriptVO)scriptVO).IsExit() || end)
                         {
                             /* 強制的に処理を終了 */
-                            LogWriter.GetInstance().Write(3, 0, "関数「" + functionNm + "」が終了しました。", null);
+                            LogWriter.GetInstance().Write(LogWriter.OUT_LEVEL_INFO, 0, "関数「" + functionNm + "」が終了しました。", null);
                             return true;
                         }
                         else if (((JudgeValueScriptVO)scriptVO).IsReturn())
@@ -255,7 +255,7 @@ namespace WebImage.src.controller
                 }
             }
 
-            LogWriter.GetInstance().Write(3, 0, "関数「" + functionNm + "」が終了しました。", null);
+            LogWriter.GetInstance().Write(LogWriter.OUT_LEVEL_INFO, 0, "関数「" + functionNm + "」が終了しました。", null);
 
             // 規定回数終わったら元のネスト数に戻して終了する
             captureManager.SetFunctionNestNum(nestNum - 1);
@@ -273,7 +273,7 @@ namespace WebImage.src.controller
             // 規定回数を超えた場合は中止
             if (nestNum > 10)
             {
-                LogWriter.GetInstance().Write(1, 0, "関数ネストが規定値を超えたため処理を中断します。", null);
+                LogWriter.GetInstance().Write(LogWriter.OUT_LEVEL_ERROR, 0, "関数ネストが規定値を超えたため処理を中断します。", null);
                 return true;
             }
             // Must be set before the nested list runs, because that list reads the depth as its
@@ -282,7 +282,7 @@ namespace WebImage.src.controller
 
             if (ExecScriptList(functionNm, scriptMngVO, root))
             {
-                LogWriter.GetInstance().Write(3, 0, "関数「" + functionNm + "」が終了しました。", null);
+                LogWriter.GetInstance().Write(LogWriter.OUT_LEVEL_INFO, 0, "関数「" + functionNm + "」が終了しました。", null);
                 return true;
             }
             return false;

@@ -53,7 +53,7 @@ namespace WebImage.src.model.util {
             ScriptManagerVO scriptManager = new ScriptManagerVO();
             using (StreamReader reader = new StreamReader(filePath, Encoding.GetEncoding("Shift_JIS"))) {
                 int lineNum = 1;
-                string currentFunctionNm = "main";
+                string currentFunctionNm = ScriptManagerVO.FUNCTION_MAIN;
                 while ((line = reader.ReadLine()) != null) {
                     BaseScriptVO scriptVO = CreateScriptVO(line, lineNum);
                     if (scriptVO != null) {
