@@ -21,7 +21,7 @@ namespace WebImageUtils
         private int functionNestNum;
 
         // WebBrowser
-        WebImage.src.model.util.SimpleWebBrowser browser = new WebImage.src.model.util.SimpleWebBrowser();
+        SimpleWebBrowser browser = new SimpleWebBrowser();
 
         // 変数情報を保持するMap
         private IDictionary<string, string> variableMap = new Dictionary<string, string>();
