@@ -9,7 +9,7 @@ using Xunit;
 namespace EvleDex.Tests
 {
     /// <summary>
-    /// Job 3: the licence check against stubs/license-server.py, which always refuses.
+    /// The licence check against stubs/license-server.py, which always refuses.
     /// </summary>
     public class LicenseTests
     {

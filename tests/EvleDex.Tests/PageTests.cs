@@ -3,8 +3,8 @@ using Xunit;
 namespace EvleDex.Tests
 {
     /// <summary>
-    /// Jobs 5, 6, 7, 9, 10, 11 and 14 on page.html under the browser engine stand-in, behind the
-    /// licence check.
+    /// Opening, searching, input, attributes, waiting, values and the tag loop on page.html under the
+    /// browser engine stand-in, behind the licence check.
     /// </summary>
     public class PageTests
     {

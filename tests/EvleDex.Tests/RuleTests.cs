@@ -6,7 +6,7 @@ using Xunit;
 namespace EvleDex.Tests
 {
     /// <summary>
-    /// The rules of jobs 15 and 8, whose last step Mono can't take (OleDraw, HtmlElement.Focus):
+    /// The rules of capture and click, whose last step Mono can't take (OleDraw, HtmlElement.Focus):
     /// their records filled in by CaptureManager as the script runs them.
     /// </summary>
     public class RuleTests

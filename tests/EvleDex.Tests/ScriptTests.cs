@@ -3,7 +3,7 @@ using Xunit;
 namespace EvleDex.Tests
 {
     /// <summary>
-    /// Jobs 2 and 4: the log's levels, and the script's comments, functions and stops.
+    /// The log's levels, and the script's comments, functions and stops.
     /// </summary>
     public class ScriptTests
     {

@@ -6,7 +6,7 @@ using Xunit;
 namespace EvleDex.Tests
 {
     /// <summary>
-    /// Job 1: EvleDex.exe started under Mono as a user starts it.
+    /// EvleDex.exe started under Mono as a user starts it.
     /// </summary>
     public class StartTests
     {

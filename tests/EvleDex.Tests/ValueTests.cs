@@ -3,7 +3,7 @@ using Xunit;
 namespace EvleDex.Tests
 {
     /// <summary>
-    /// Jobs 11, 12 and 13: values, judgments and lists.
+    /// Values, judgments and lists.
     /// </summary>
     public class ValueTests
     {
